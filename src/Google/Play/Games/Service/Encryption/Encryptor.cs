@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Google.Hpe.Utils;
-using Google.Hpe.Utils.Timing;
 using Google.Play.Games.Encryption;
 using Google.Play.Games.Logging;
 using Google.Play.Games.Metrics;

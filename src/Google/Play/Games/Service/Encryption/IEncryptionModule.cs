@@ -1,6 +1,5 @@
 using Google.Hpe.Scoping;
 using Google.Hpe.Scoping.BssStages;
-using Google.Hpe.Scoping.ServiceAttributes;
 using Google.Hpe.Utils;
 using Google.Play.Games.Encryption;
 using Google.Play.Games.Service.BattlestarEnvironment.API;

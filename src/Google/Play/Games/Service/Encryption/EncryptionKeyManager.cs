@@ -19,7 +19,7 @@ namespace Google.Play.Games.Service.Encryption
         /// </summary>
         private static readonly Logger _log = Logger.ForEnclosingType();
         private static readonly TimeSpan _dpapiRetryDelay = TimeSpan.FromMilliseconds(500);
-        private const int MaxDpapiRetries = 12;
+        private const int MaxDpapiAttempts = 12;
         /// <summary>
         /// HResults treated as transient; any other CryptographicException is rethrown on the first
         /// attempt without retrying.
@@ -122,9 +122,9 @@ namespace Google.Play.Games.Service.Encryption
                                                  ex.HResult == NteBadKeyState;
                     // attempt counts from 1, so the last allowed run is attempt 12, and the error
                     // from that run is rethrown.
-                    if (isTransientDpapiError && attempt < MaxDpapiRetries)
+                    if (isTransientDpapiError && attempt < MaxDpapiAttempts)
                     {
-                        _log.Warn($"Transient DPAPI error (HResult: 0x{ex.HResult:X}). ", $"Attempt {attempt} of {MaxDpapiRetries}. Retrying in {_dpapiRetryDelay}.");
+                        _log.Warn($"Transient DPAPI error (HResult: 0x{ex.HResult:X}). ", $"Attempt {attempt} of {MaxDpapiAttempts}. Retrying in {_dpapiRetryDelay}.");
                         // A cancelled delay throws, which ends retrying before the next attempt.
                         await Task.Delay(_dpapiRetryDelay, cancellationToken);
                     }
@@ -132,7 +132,7 @@ namespace Google.Play.Games.Service.Encryption
                     {
                         if (isTransientDpapiError)
                         {
-                            _log.Error($"Transient DPAPI error (HResult: 0x{ex.HResult:X}) ", $"persisted after {MaxDpapiRetries} attempts.");
+                            _log.Error($"Transient DPAPI error (HResult: 0x{ex.HResult:X}) ", $"persisted after {MaxDpapiAttempts} attempts.");
                         }
 
                         // Rethrow keeps the original stack trace and HResult for callers that
